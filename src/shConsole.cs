@@ -114,6 +114,10 @@ namespace shConsole
             if (GroupName != "<none>")
             {
                 piece = "  GroupDefinition(\"" + ApplicationName + "\", \"" + GroupName + "\");";
+                if (("\n" + AddToFormGroupList).IndexOf("\n" + GroupName + "\n") == -1)
+                {
+                    AddToFormGroupList += GroupName + "\n";
+                }
             }
             else
             {
