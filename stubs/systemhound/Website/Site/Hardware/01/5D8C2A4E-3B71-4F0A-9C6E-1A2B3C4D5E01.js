@@ -1,0 +1,1 @@
+MachineDetail("Memory", "8 GB");

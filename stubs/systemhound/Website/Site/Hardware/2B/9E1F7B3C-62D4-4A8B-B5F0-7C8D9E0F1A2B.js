@@ -1,0 +1,1 @@
+MachineDetail("Memory", "16 GB");

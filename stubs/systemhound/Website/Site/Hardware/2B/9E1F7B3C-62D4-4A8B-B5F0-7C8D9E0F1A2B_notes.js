@@ -1,0 +1,1 @@
+notes="Second floor<BR>Asset 2041"

@@ -1,0 +1,1 @@
+// Blacklisted machines: one BlackList("{GUID}"); a line.

@@ -1,0 +1,1 @@
+// Software groups: one GroupDefinition("Application", "Group"); a line.

@@ -1,0 +1,1 @@
+// Licence counts: one License("GUID", "Name", "count"); a line.
