@@ -163,8 +163,8 @@ void RebuildGroupFiles(void)
         if (next != NULL)
             *next++ = '\0';
         /* GroupDefinition("Application", "Group"); */
-        line = strstr(line, "GroupDefinition(\"");
-        if (line == NULL || (group = strstr(line, "\", \"")) == NULL || (end = strchr(group + 4, '"')) == NULL)
+        line += strspn(line, " \t");
+        if (strncmp(line, "GroupDefinition(\"", 17) != 0 || (group = strstr(line, "\", \"")) == NULL || (end = strchr(group + 4, '"')) == NULL)
             continue;
         group += 4;
         snprintf(path, sizeof path, "%s%.*s.js", folder, (int)(end - group), group);
