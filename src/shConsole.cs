@@ -293,7 +293,7 @@ namespace shConsole
                 {
                     try
                     {
-                        System.Diagnostics.Process p = System.Diagnostics.Process.Start("notepad.exe", filename);
+                        System.Diagnostics.Process p = System.Diagnostics.Process.Start("notepad.exe", "\""+filename+"\"");
                         p.WaitForExit();
                     }
                     catch (Exception eex)
