@@ -188,6 +188,7 @@ namespace shConsole
                 {
                     NotesBuffer = Line.Substring(Line.IndexOf("notes=")+7);
                     NotesBuffer = NotesBuffer.Substring(0, NotesBuffer.Length-1);
+                    NotesBuffer = System.Text.RegularExpressions.Regex.Replace(NotesBuffer, "\\\\(.)", "$1");
                     NotesBuffer = NotesBuffer.Replace("<BR>", "\r\n");
                     return true;
                 }
@@ -201,7 +202,7 @@ namespace shConsole
             string FilenameToWrite;
             FilenameToWrite = shared.GetSystemHoundWebsiteFolder()+"\\Site\\Hardware\\"+
                 GUID.Substring(GUID.Length-2)+"\\"+GUID+"_notes.js";
-            NotesBuffer = "notes=\""+NotesBuffer.Replace("\r\n", "<BR>")+"\"";
+            NotesBuffer = "notes=\""+shared.EscapeScriptString(NotesBuffer).Replace("\r\n", "<BR>")+"\"";
             try
             {
                 System.IO.File.WriteAllText(FilenameToWrite, NotesBuffer);

@@ -99,7 +99,7 @@ namespace shConsole
         }
         public bool DoLicenseApplication(string ApplicationGUID, string ApplicationName, int ApplicationCount, bool ResetFile)
         {
-            string piece = "    License(\""+ApplicationGUID+"\", \""+ApplicationName+"\", \""+ApplicationCount+"\");";
+            string piece = "    License(\""+ApplicationGUID+"\", \""+shared.EscapeScriptString(ApplicationName)+"\", \""+ApplicationCount+"\");";
             LicenseApplication(piece,ResetFile);
             return true;
         }
@@ -113,7 +113,7 @@ namespace shConsole
             string piece;
             if (GroupName != "<none>")
             {
-                piece = "  GroupDefinition(\"" + ApplicationName + "\", \"" + GroupName + "\");";
+                piece = "  GroupDefinition(\"" + shared.EscapeScriptString(ApplicationName) + "\", \"" + shared.EscapeScriptString(GroupName) + "\");";
                 if (("\n" + AddToFormGroupList).IndexOf("\n" + GroupName + "\n") == -1)
                 {
                     AddToFormGroupList += GroupName + "\n";

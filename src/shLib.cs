@@ -3,7 +3,7 @@ using System;
 namespace shConsole
 {
     /// <summary>
-    /// Shared helpers: where the systemhound folder is, and the console's error log.
+    /// Shared helpers: where the systemhound folder is, script strings, and the console's error log.
     /// </summary>
     public class shLib
     {
@@ -21,6 +21,12 @@ namespace shConsole
         public string GetSystemHoundWebsiteFolder()
         {
             return GetSystemHoundFolder()+"\\Website\\";
+        }
+
+        // The text as the inside of a double-quoted script string: backslashes and quotes escaped.
+        public string EscapeScriptString(string text)
+        {
+            return text.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
 
         // Appends one dated line to Logs\shConsole.log; never throws.

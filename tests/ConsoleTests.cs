@@ -100,12 +100,13 @@ namespace shConsole
             notes.Show();
             TextBox text = (TextBox)notes.Controls.OfType<GroupBox>().Single().Controls[0];
             Assert.Equal("<type notes here>", text.Text);
-            text.Text = "Front desk\r\nAsset 1001";
+            text.Text = "Front desk\r\nAsset \"1001\" \\ A";
             Button(notes, "OK").PerformClick();
+            Assert.Equal("notes=\"Front desk<BR>Asset \\\"1001\\\" \\\\ A\"", File.ReadAllText(Site("Hardware/01/" + Reception + "_notes.js")));
 
             NotesForm again = new NotesForm { GUID = Reception };
             again.Show();
-            Assert.Equal("Front desk\r\nAsset 1001", again.Controls.OfType<GroupBox>().Single().Controls[0].Text);
+            Assert.Equal("Front desk\r\nAsset \"1001\" \\ A", again.Controls.OfType<GroupBox>().Single().Controls[0].Text);
             again.Close();
         }
 
@@ -128,6 +129,9 @@ namespace shConsole
             Assert.Equal(new[] { "<none>", "Office", "Tools" }, groups.Items.Cast<string>());
             Assert.Equal("Tools", groups.Text);
             Button(form, "Cancel").PerformClick();
+
+            console.DoAddSoftwareToGroup("Editor \"Pro\"", "Dev \"Kit\"", true);
+            Assert.Equal(Template("Software/Groups.js", "  GroupDefinition(\"Editor \\\"Pro\\\"\", \"Dev \\\"Kit\\\"\");"), File.ReadAllLines(Site("Software/Groups.js")));
         }
 
         [Fact]
@@ -160,6 +164,8 @@ namespace shConsole
             console.DoLicenseApplication("A1B2C3D4-0000-4000-8000-000000000001", "Text Editor", 12, true);
             Assert.Equal(Template("Software/License.js", "    License(\"A1B2C3D4-0000-4000-8000-000000000001\", \"Text Editor\", \"12\");"),
                 File.ReadAllLines(Site("Software/License.js")));
+            console.DoLicenseApplication("A1B2C3D4-0000-4000-8000-000000000001", "Editor \"Pro\"", 1, true);
+            Assert.Equal("    License(\"A1B2C3D4-0000-4000-8000-000000000001\", \"Editor \\\"Pro\\\"\", \"1\");", File.ReadAllLines(Site("Software/License.js")).Last());
         }
 
         [Fact]
