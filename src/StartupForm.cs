@@ -133,7 +133,7 @@ namespace shConsole
         {
             try
             {
-                mutex = Mutex.OpenExisting(mutexName);
+                Mutex.OpenExisting(mutexName).Close();
                 return true;
             }
             catch
@@ -147,7 +147,8 @@ namespace shConsole
         {
             try
             {
-                mutex = new Mutex(true, mutexName);
+                mutex = new Mutex(false, mutexName);
+                mutex.WaitOne();
                 return true;
             }
             catch (Exception e)

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -51,6 +52,19 @@ namespace shConsole
         private static Button Button(Form form, string text)
         {
             return form.Controls.OfType<Button>().Single(b => b.Text == text);
+        }
+
+        [Fact]
+        public void SiteBuilderLockOwnsTheMutexThatTheRunningSiteBuilderMade()
+        {
+            using (Mutex siteBuilder = new Mutex(false, "Global\\site_builder"))
+            using (StartupForm startup = new StartupForm())
+            {
+                Func<string, bool> call = name => (bool)typeof(StartupForm).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(startup, null);
+                Assert.True(call("SiteBuilderRunning"));
+                Assert.True(call("LockSiteBuilder"));
+                Assert.True(call("UnlockSiteBuilder"));
+            }
         }
 
         [Fact]
