@@ -320,8 +320,15 @@ namespace shConsole
                 string toolfolder = shared.GetSystemHoundFolder()+"\\Utils\\";
                 if ((toolname.IndexOf("..") == -1) && IsInsideFolder(toolfolder, toolfolder+toolname))
                 {
-                    System.Diagnostics.Process p = System.Diagnostics.Process.Start(toolfolder+toolname);
-                    p.WaitForExit();
+                    try
+                    {
+                        System.Diagnostics.Process p = System.Diagnostics.Process.Start(toolfolder+toolname);
+                        p.WaitForExit();
+                    }
+                    catch (Exception eex)
+                    {
+                        MessageBox.Show("Failed to start \""+toolfolder+toolname+"\" : "+eex.Message);
+                    }
                 }
                 e.Cancel = true;
             }
