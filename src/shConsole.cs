@@ -206,48 +206,48 @@ namespace shConsole
 
         private bool CheckSystemhoundFiles()
         {
-            string gminfilename;
-            string gtmplfilename;
+            string sitefilename;
+            string templatefilename;
 
-            gminfilename = shared.GetSystemHoundWebsiteFolder()+"Site\\Hardware\\Blacklist.js";
-            gtmplfilename = shared.GetSystemHoundWebsiteFolder()+"Templates\\Site\\Hardware\\Blacklist.js";
-            if (!System.IO.File.Exists(gminfilename))
+            sitefilename = shared.GetSystemHoundWebsiteFolder()+"Site\\Hardware\\Blacklist.js";
+            templatefilename = shared.GetSystemHoundWebsiteFolder()+"Templates\\Site\\Hardware\\Blacklist.js";
+            if (!System.IO.File.Exists(sitefilename))
             {
                 try
                 {
-                    System.IO.File.Copy(gtmplfilename, gminfilename);
+                    System.IO.File.Copy(templatefilename, sitefilename);
                 }
                 catch (Exception e)
                 {
-                    shared.LogError("Failed to copy \""+gtmplfilename+"\" to \""+gminfilename+"\"", e.Message, "systemhound website setup failure");
+                    shared.LogError("Failed to copy \""+templatefilename+"\" to \""+sitefilename+"\"", e.Message, "systemhound website setup failure");
                     return false;
                 }
             }
-            gminfilename = shared.GetSystemHoundWebsiteFolder()+"Site\\Software\\License.js";
-            gtmplfilename = shared.GetSystemHoundWebsiteFolder()+"Templates\\Site\\Software\\License.js";
-            if (!System.IO.File.Exists(gminfilename))
+            sitefilename = shared.GetSystemHoundWebsiteFolder()+"Site\\Software\\License.js";
+            templatefilename = shared.GetSystemHoundWebsiteFolder()+"Templates\\Site\\Software\\License.js";
+            if (!System.IO.File.Exists(sitefilename))
             {
                 try
                 {
-                    System.IO.File.Copy(gtmplfilename, gminfilename);
+                    System.IO.File.Copy(templatefilename, sitefilename);
                 }
                 catch (Exception e)
                 {
-                    shared.LogError("Failed to copy \""+gtmplfilename+"\" to \""+gminfilename+"\"", e.Message, "systemhound website setup failure");
+                    shared.LogError("Failed to copy \""+templatefilename+"\" to \""+sitefilename+"\"", e.Message, "systemhound website setup failure");
                     return false;
                 }
             }
-            gminfilename = shared.GetSystemHoundWebsiteFolder()+"Site\\Software\\Groups.js";
-            gtmplfilename = shared.GetSystemHoundWebsiteFolder()+"Templates\\Site\\Software\\Groups.js";
-            if (!System.IO.File.Exists(gminfilename))
+            sitefilename = shared.GetSystemHoundWebsiteFolder()+"Site\\Software\\Groups.js";
+            templatefilename = shared.GetSystemHoundWebsiteFolder()+"Templates\\Site\\Software\\Groups.js";
+            if (!System.IO.File.Exists(sitefilename))
             {
                 try
                 {
-                    System.IO.File.Copy(gtmplfilename, gminfilename);
+                    System.IO.File.Copy(templatefilename, sitefilename);
                 }
                 catch (Exception e)
                 {
-                    shared.LogError("Failed to copy \""+gtmplfilename+"\" to \""+gminfilename+"\"", e.Message, "systemhound website setup failure");
+                    shared.LogError("Failed to copy \""+templatefilename+"\" to \""+sitefilename+"\"", e.Message, "systemhound website setup failure");
                     return false;
                 }
             }
