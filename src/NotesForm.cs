@@ -164,22 +164,22 @@ namespace shConsole
 
         private bool GetNotes(string GUID, out string NotesBuffer)
         {
-            string FilenameToWrite;
+            string FilenameToRead;
             NotesBuffer = "<type notes here>";
-            FilenameToWrite = shared.GetSystemHoundWebsiteFolder()+"\\Site\\Hardware\\"+
+            FilenameToRead = shared.GetSystemHoundWebsiteFolder()+"\\Site\\Hardware\\"+
                 GUID.Substring(GUID.Length-2)+"\\"+GUID+"_notes.js";
-            if (!System.IO.File.Exists(FilenameToWrite))
+            if (!System.IO.File.Exists(FilenameToRead))
             {
                 return false;
             }
             string[] Lines;
             try
             {
-                Lines=System.IO.File.ReadAllLines(FilenameToWrite);
+                Lines=System.IO.File.ReadAllLines(FilenameToRead);
             }
             catch (Exception e)
             {
-                shared.LogError("Failed to read the systemhound machine notes file \""+FilenameToWrite+"\"", e.Message, "systemhound machine notes failure");
+                shared.LogError("Failed to read the systemhound machine notes file \""+FilenameToRead+"\"", e.Message, "systemhound machine notes failure");
                 return false;
             }
             foreach (string Line in Lines)

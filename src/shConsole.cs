@@ -128,11 +128,11 @@ namespace shConsole
         }
         public bool DoApplicationGroup(string ApplicationName, int ApplicationNumber, string CurrentGroup)
         {
-            AddToGroupForm newproperties = new AddToGroupForm(this);
-            newproperties.ApplicationName = ApplicationName;
-            newproperties.Tag = ApplicationNumber.ToString();
-            newproperties.StartGroup = CurrentGroup;
-            newproperties.ShowDialog();
+            AddToGroupForm newgroup = new AddToGroupForm(this);
+            newgroup.ApplicationName = ApplicationName;
+            newgroup.Tag = ApplicationNumber.ToString();
+            newgroup.StartGroup = CurrentGroup;
+            newgroup.ShowDialog();
             return false;
         }
         public bool UpdateMachineNotes(string GUID, string MachineName)
